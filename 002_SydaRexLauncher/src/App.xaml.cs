@@ -71,6 +71,10 @@ namespace SydaRex.Launcher
                         string strArg = string.Format("\"{0}\"", ((e.Args.Length >= 2) ? (e.Args[1]) : (" ")));
                         LaunchUwpApp(strAUMID, strArg);
                     }
+                    else
+                    {
+                        SilentRecord();
+                    }
                     //—^ $B%3%^%s%I%i%$%s$,$"$l$P(B
                 }
                 catch (Exception ex)

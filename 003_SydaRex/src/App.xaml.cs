@@ -114,9 +114,8 @@ namespace SydaRex
                         else
                         {
                             var wParam = 1;
-                            // wParam 1 and lParam 61423 are the values the listener matches to
-                            // raise AppShutdownEvent. This path asks a hidden instance to shut
-                            // down.
+                            // wParam 1 is the listener's activate message, so a hidden first
+                            // instance shows its window; lParam 61423 is not read for it.
                             var lParam = 61423;
                             if (WindowHelper.PostMessage((IntPtr)WindowHelper.HWND_BROADCAST, App.NORTAZO_INTERNAL_MSG, new IntPtr(wParam), new IntPtr(lParam)) == true)
                             {

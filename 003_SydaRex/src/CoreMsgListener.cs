@@ -99,6 +99,11 @@ namespace SydaRex
                             lParam = uwpReq.Value;
 
                             break;
+                        case UwpRequestType.MSG_TYPE_SET_AGC_STATUS:
+                            wParam = (int)NortazoCoreMsgType.NORTAZO_SERVICE_AGC_CHANGED_MSG;
+                            lParam = uwpReq.Value;
+
+                            break;
                         default:
                             break;
                     }
@@ -191,6 +196,11 @@ namespace SydaRex
                                     case NortazoCoreMsgType.NORTAZO_HPS_VOLUME_CHANGED_MSG:
                                     case NortazoCoreMsgType.NORTAZO_SPS_VOLUME_CHANGED_MSG:
                                     case NortazoCoreMsgType.NORTAZO_SPL_VOLUME_CHANGED_MSG:
+                                    case NortazoCoreMsgType._Nortazo_VolumeMute_HP_Changed_Msg:
+                                    case NortazoCoreMsgType._Nortazo_VolumeMute_REARHP_Changed_Msg:
+                                    case NortazoCoreMsgType._Nortazo_VolumeMute_DMIC_Changed_Msg:
+                                    case NortazoCoreMsgType._Nortazo_VolumeMute_REARMIC_Changed_Msg:
+                                    case NortazoCoreMsgType._Nortazo_VolumeMute_LINEIN_Changed_Msg:
                                         {
                                             SysVolumeChangedEvent.Invoke(wParam, lParam);
                                         }
@@ -207,10 +217,9 @@ namespace SydaRex
                                         break;
                                     case NortazoCoreMsgType.NORTAZO_SERVICE_SHUTDOWN:
                                         {
-                                            // Shutdown is raised only for this exact lParam. It is
-                                            // the same value that a second instance of App
-                                            // broadcasts with wParam 1, so any other shutdown
-                                            // payload is logged and ignored.
+                                            // Shutdown is raised only for this exact lParam, the
+                                            // marker of the service's close request, so any other
+                                            // shutdown payload is ignored.
                                             if (item.LParam == new IntPtr(61423))
                                             {
                                                 AppShutdownEvent.Invoke();

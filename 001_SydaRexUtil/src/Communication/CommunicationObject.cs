@@ -36,7 +36,7 @@ namespace SydaRex.Util.Communication
             T result = default(T);
             if (value == null)
             {
-                SydaRex.Util.Utils.CalmeVo.LogVerbose("Value is null");
+                SydaRex.Util.CalmeVo.LogVerbose("Value is null");
                 return default(T);
             }
 
@@ -51,8 +51,8 @@ namespace SydaRex.Util.Communication
             }
             catch (Exception ex)
             {
-                SydaRex.Util.Utils.CalmeVo.LogVerbose("Exception in Deserialize(). " + ex.Message);
-                SydaRex.Util.Utils.CalmeVo.LogVerbose(ex.StackTrace);
+                SydaRex.Util.CalmeVo.LogVerbose("Exception in Deserialize(). " + ex.Message);
+                SydaRex.Util.CalmeVo.LogVerbose(ex.StackTrace);
             }
 
             return result;
@@ -84,8 +84,8 @@ namespace SydaRex.Util.Communication
             }
             catch (Exception ex)
             {
-                SydaRex.Util.Utils.CalmeVo.LogVerbose("Exception in Serialize(). " + ex.Message);
-                SydaRex.Util.Utils.CalmeVo.LogVerbose(ex.StackTrace);
+                SydaRex.Util.CalmeVo.LogVerbose("Exception in Serialize(). " + ex.Message);
+                SydaRex.Util.CalmeVo.LogVerbose(ex.StackTrace);
             }
 
             return bytes;

@@ -29,10 +29,11 @@ namespace SydaRex.Util.Communication
             if (m_PipeSrv != null)
             {
                 m_MemStream = new MemoryStream();
+                // Set before the thread starts, whose loop runs only while it is true.
+                m_IsInitiailzed = true;
                 m_HandleReqThread = new Thread(ProcessMsg);
                 m_HandleReqThread.IsBackground = true;
                 m_HandleReqThread.Start();
-                m_IsInitiailzed = true;
             }
         }
 
@@ -65,6 +66,11 @@ namespace SydaRex.Util.Communication
                 PipeAccessRule pipeRule = new PipeAccessRule(sid, PipeAccessRights.ReadWrite, AccessControlType.Allow);
                 pipeSecurity.AddAccessRule(pipeRule);
                 pipeServr = new NamedPipeServerStream(m_PipeName, PipeDirection.InOut, 100, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 1024, 1024, pipeSecurity);
+            }
+            catch (PlatformNotSupportedException)
+            {
+                // Mono refuses pipe ACLs; the same pipe is then created without one.
+                pipeServr = new NamedPipeServerStream(m_PipeName, PipeDirection.InOut, 100, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 1024, 1024);
             }
             catch (Exception e)
             {

@@ -213,6 +213,15 @@ namespace SydaRex.Util.Utils
         [DllImport(BranoTraUtilSvcDllName, CallingConvention = CallingConvention.Cdecl)]
         public static extern int SetChannelVolumeDB(int factor, int chNum, float volume);
 
+        /// <summary>
+        /// Takes the slider's 0 to 100 level; GetChannelVolume reports the level as 0.0 to 1.0.
+        /// </summary>
+        [DllImport(BranoTraUtilSvcDllName, CallingConvention = CallingConvention.Cdecl)]
+        public static extern int SetChannelVolumn(int factor, int chNum, float volume);
+
+        [DllImport(BranoTraUtilSvcDllName, CallingConvention = CallingConvention.Cdecl)]
+        public static extern int GetChannelVolume(int factor, int chNum, ref float volume);
+
         [DllImport(BranoTraUtilSvcDllName, CallingConvention = CallingConvention.Cdecl)]
         public static extern int SetAllChannelVolumeLevel(int factor, int volume);
 

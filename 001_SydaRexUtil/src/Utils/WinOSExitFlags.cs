@@ -4,7 +4,7 @@ namespace SydaRex.Util.Utils
     /// Values follow the ExitWindowsEx flag constants of the Windows API and must keep these exact
     /// numbers.
     /// </summary>
-    internal enum WinOSExitFlags
+    public enum WinOSExitFlags
     {
         EWX_LOGOFF = 0x00000000,
         EWX_POWEROFF = 0x00000008,

@@ -163,7 +163,7 @@ namespace SydaRex.FunctionWindow
                 reqCli.Initialize();
 
                 UwpRequest uwpReq = new UwpRequest();
-                uwpReq.ReqType = (int)UwpReuestType.Param_Audio;
+                uwpReq.ReqType = (int)SydaRex.Util.Types.UwpRequestType.MSG_TYPE_RESTART_AUDIOSVC;
                 uwpReq.Value = (int)AudioParamReqType.AUDIOSVC_RESET;
 
                 reqCli.SendMessage(uwpReq);

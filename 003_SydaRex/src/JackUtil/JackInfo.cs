@@ -1,3 +1,5 @@
+using SydaRex.Util.Types;
+
 namespace SydaRex.JackUtil
 {
     /// <summary>

@@ -6,24 +6,12 @@ namespace SydaRex.Localization
     /// <summary>
     /// Defines your localization settings
     /// </summary>
-    public class LocalInfo
+    public partial class LocalInfo
     {
-        /// <summary>
-        /// National code for the language you are localizing into
-        /// </summary>
-        public string Language = "";       
         /// <summary>
         /// Culture Name like : Chinese (Simplified)
         /// </summary>
         public string Culture = "";
-        public string MappedLocalName = "";
-
-        public LocalInfo (string culture, string mapped, string language)
-        {
-            Culture = culture;
-            MappedLocalName = mapped;
-            Language = language;
-        }        
     }
 
     /// <summary>

@@ -3,7 +3,7 @@ namespace SydaRex.Localization
     /// <summary>
     /// Groups a culture name with its mapped locale name and a language string.
     /// </summary>
-    public class LocalInfo
+    public partial class LocalInfo
     {
         private string m_CultureName = null;
         private string m_Language = null;
@@ -15,6 +15,7 @@ namespace SydaRex.Localization
         public LocalInfo(string culture, string mappedLocal, string language)
         {
             this.CultureName = culture;
+            this.Culture = culture;
             this.Language = language;
             this.MappedLocalName = mappedLocal;
         }

@@ -41,8 +41,8 @@ namespace SydaRex.Model
             int vol = 0, mute = 0;
             if (isActive)
             {
-                DriverHelper.GetVolume((int)this.EndpointFactor, out vol);
-                DriverHelper.GetMute((int)this.EndpointFactor, out mute);
+                DriverHelper.GetVolume((int)this.EndpointFactor, ref vol);
+                DriverHelper.GetMute((int)this.EndpointFactor, ref mute);
                 // IsActive is only ever set to true here, so an inactive result keeps the earlier
                 // value.
                 this.IsActive = isActive;

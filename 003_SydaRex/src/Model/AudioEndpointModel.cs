@@ -111,7 +111,7 @@ namespace SydaRex.Model
                 // The driver is queried on every read. A result of 0 keeps the cached value, which
                 // starts at 0 or holds the last nonzero or assigned value.
                 int defVol = 0;
-                AudioHelper.GetDefaultVol((int)(this.EndpointFactor), out defVol);
+                DriverHelper.GetDefaultVol((int)(this.EndpointFactor), ref defVol);
                 if (defVol != 0)
                 {
                     this.m_DefaultValue = defVol;

@@ -1,4 +1,5 @@
 using SydaRex.JackUtil;
+using SydaRex.Util.Types;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

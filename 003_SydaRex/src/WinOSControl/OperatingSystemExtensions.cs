@@ -1,4 +1,5 @@
 using System;
+using SydaRex.Util.Utils;
 
 namespace SydaRex.WinOSControl
 {

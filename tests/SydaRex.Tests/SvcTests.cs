@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.Threading;
+using Microsoft.Win32;
+using SydaRex.Svc;
+using SydaRex.Svc.RegistryUtil;
+using SydaRex.Util.Communication;
+using SydaRex.Util.Model;
+using SydaRex.Util.Types;
+using SydaRex.Util.Utils;
+using Xunit;
+
+namespace SydaRex.Tests
+{
+    public class SvcTests
+    {
+        class StartedService : SydaRexService
+        {
+            public void Start()
+            {
+                OnStart(new string[0]);
+            }
+        }
+
+        const string UwpKey = @"SOFTWARE\Nortazo\UWP";
+
+        static void SendToService(UwpRequestType type, int value)
+        {
+            RequestClient client = new RequestClient("A3981C47-6791-4744-9D79-0882448A74A0");
+            client.Initialize();
+            client.SendMessage(new UwpRequest() { ReqType = (int)type, Value = value });
+            client.Uninitailze();
+        }
+
+        static int WaitForAgcStatus(int expected)
+        {
+            int agc = -1;
+            for (int i = 0; i < 50 && agc != expected; i++)
+            {
+                Thread.Sleep(100);
+                RegistryUtils.Read(RegistryHive.LocalMachine, UwpKey, "AGCStatus", ref agc);
+            }
+            return agc;
+        }
+
+        [Fact]
+        public void ServiceWritesAgcRequestsAndIgnoresUnknownOnes()
+        {
+            // OnStart names its thread, so it runs on one of its own, as the service controller's.
+            StartedService service = new StartedService();
+            Thread start = new Thread(service.Start);
+            start.Start();
+            start.Join();
+            try
+            {
+                SendToService(UwpRequestType.MSG_TYPE_SET_AGC_STATUS, 1);
+                Assert.Equal(1, WaitForAgcStatus(1));
+                SendToService(UwpRequestType.MSG_TYPE_SET_AGC_STATUS, 0);
+                Assert.Equal(0, WaitForAgcStatus(0));
+
+                SendToService((UwpRequestType)99, 1);
+                Thread.Sleep(500);
+                Assert.Equal(0, WaitForAgcStatus(0));
+                SendToService(UwpRequestType.MSG_TYPE_SET_AGC_STATUS, 1);
+                Assert.Equal(1, WaitForAgcStatus(1));
+            }
+            finally
+            {
+                Registry.LocalMachine.OpenSubKey(UwpKey, true)?.DeleteValue("AGCStatus", false);
+            }
+        }
+
+        [Fact]
+        public void RegistryMonitorReportsValueBeforeAndAfter()
+        {
+            const string key = @"Software\SydaRexTests\Monitor";
+            try
+            {
+                RegistryUtils.Write(RegistryHive.CurrentUser, key, "Watched", 1);
+                RegistryMonitor<int> monitor = new RegistryMonitor<int>(RegistryHive.CurrentUser, key, "Watched");
+                List<RegistryMonitor<int>.RegistryValueEventArgs> changes = new List<RegistryMonitor<int>.RegistryValueEventArgs>();
+                monitor.RegistryKeyChangedEvent += (sender, e) => changes.Add((RegistryMonitor<int>.RegistryValueEventArgs)e);
+
+                RegistryUtils.Write(RegistryHive.CurrentUser, key, "Other", 5);
+                monitor.CheckValue();
+                Assert.Empty(changes);
+
+                RegistryUtils.Write(RegistryHive.CurrentUser, key, "Watched", 2);
+                monitor.CheckValue();
+                Registry.CurrentUser.OpenSubKey(key, true).DeleteValue("Watched");
+                monitor.CheckValue();
+                RegistryUtils.Write(RegistryHive.CurrentUser, key, "Watched", 3);
+                monitor.CheckValue();
+
+                Assert.Equal(3, changes.Count);
+                Assert.Equal(new object[] { EventType.ValueModified, 1, 2 }, new object[] { changes[0].type, changes[0].valueBefore, changes[0].valueAfter });
+                Assert.Equal(new object[] { EventType.ValueDeleted, 2, 0 }, new object[] { changes[1].type, changes[1].valueBefore, changes[1].valueAfter });
+                Assert.Equal(new object[] { EventType.ValueAdded, 0, 3 }, new object[] { changes[2].type, changes[2].valueBefore, changes[2].valueAfter });
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\SydaRexTests", false);
+            }
+        }
+    }
+}
