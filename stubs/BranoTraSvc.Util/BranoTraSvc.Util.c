@@ -37,10 +37,6 @@ static int unmute_enabled;
 static int apo_disabled;
 static int epv_status;
 static int epv_volume = 30;
-static void *jack_window;
-static void *line_window;
-static void *mic_window;
-static void *volume_callback;
 
 static int valid_factor(int factor) { return factor >= 0 && factor < FACTORS; }
 
@@ -258,12 +254,13 @@ int SetRotation(void) { return 0; }
 int EnableAGC(int *enable) { agc_enabled = *enable; return 0; }
 
 /* ---- jacks and lines ---- */
-int InitializeJackCtl(void *windowHandle, void *statusChange) { jack_window = windowHandle; (void)statusChange; return 0; }
-int UnInitializeJackCtl(void) { jack_window = NULL; return 0; }
-int InitializeLineCtl(void *windowHandle) { line_window = windowHandle; return 0; }
-int UnInitializeLineCtl(void) { line_window = NULL; return 0; }
-int InitializeMicCall(void *windowHandle) { mic_window = windowHandle; return 0; }
-int RegisterVolumeChangedCallback(void *callback) { volume_callback = callback; return 0; }
+/* No jack or volume event ever happens here, so the window and callback are not kept. */
+int InitializeJackCtl(void *windowHandle, void *statusChange) { (void)windowHandle; (void)statusChange; return 0; }
+int UnInitializeJackCtl(void) { return 0; }
+int InitializeLineCtl(void *windowHandle) { (void)windowHandle; return 0; }
+int UnInitializeLineCtl(void) { return 0; }
+int InitializeMicCall(void *windowHandle) { (void)windowHandle; return 0; }
+int RegisterVolumeChangedCallback(void *callback) { (void)callback; return 0; }
 
 /* Headphone (JackType 2) on port 4, as the endpoints above hold it plugged. */
 int GetJackTypeFromDrv(int *type) { *type = 2; return 0; }
