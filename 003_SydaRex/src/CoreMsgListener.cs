@@ -18,7 +18,7 @@ namespace SydaRex
         {
             // A message-only handle is created so that App can pass Handle to MainWindow and so
             // that the registered window message reaches WndProc.
-            CreateHandle(new CreateParams());
+            CreateHandle(new CreateParams() { Caption = string.Empty });
             TaskFactory taskFactory = new TaskFactory();
             // The queue worker runs on its own thread. It raises the events there, not on the UI
             // thread, so subscribers must marshal to the dispatcher themselves.

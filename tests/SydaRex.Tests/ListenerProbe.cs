@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using System.Windows.Forms;
 using SydaRex.Util.Communication;
 using SydaRex.Util.Model;
 using SydaRex.Util.Types;
@@ -17,17 +16,6 @@ namespace SydaRex.Tests
     {
         public const string PipeName = "3B07FD3A-FC1E-423A-83A6-59DDF35CF7EA";
 
-        // Mono's X11 driver cannot title a window with the null caption that CreateParams() leaves.
-        class UtilListener : SydaRex.Util.Definitions.CoreMsgListener
-        {
-            public override void CreateHandle(CreateParams cp) { cp.Caption = ""; base.CreateHandle(cp); }
-        }
-
-        class AppListener : SydaRex.CoreMsgListener
-        {
-            public override void CreateHandle(CreateParams cp) { cp.Caption = ""; base.CreateHandle(cp); }
-        }
-
         private readonly BlockingCollection<string> m_Events = new BlockingCollection<string>();
         private readonly object m_Listener;
 
@@ -42,14 +30,14 @@ namespace SydaRex.Tests
         {
             if (appListener)
             {
-                AppListener listener = new AppListener();
+                SydaRex.CoreMsgListener listener = new SydaRex.CoreMsgListener();
                 SydaRex.CoreMsgListener.AGCStateChangedEvent += (id, agc) => m_Events.Add("AGC " + agc);
                 listener.AppShutdownEvent += () => m_Events.Add("Shutdown");
                 m_Listener = listener;
             }
             else
             {
-                UtilListener listener = new UtilListener();
+                SydaRex.Util.Definitions.CoreMsgListener listener = new SydaRex.Util.Definitions.CoreMsgListener();
                 SydaRex.Util.Definitions.CoreMsgListener.AGCStateChangedEvent += (id, agc) => m_Events.Add("AGC " + agc);
                 listener.AppShutdownEvent += () => m_Events.Add("Shutdown");
                 m_Listener = listener;

@@ -185,7 +185,7 @@ namespace SydaRex.Util.Definitions
         #region constructor
         public CoreMsgListener()
         {
-            var param = new CreateParams();
+            var param = new CreateParams() { Caption = string.Empty };
             // The window handle must exist before any registered message can reach WndProc.
             CreateHandle(param);
             // The worker starts before the pipe server, so pipe requests can be queued as soon as
