@@ -45,11 +45,19 @@ namespace SydaRex.Tests
         }
 
         /// <summary>
-        /// Sends one request as the service does.
+        /// Sends one request to the listener as the service does.
         /// </summary>
         public void Send(UwpRequestType type, int value)
         {
-            RequestClient client = new RequestClient(PipeName);
+            SendRequest(PipeName, type, value);
+        }
+
+        /// <summary>
+        /// Sends one request to the pipe server named pipeName, as the app and the service do.
+        /// </summary>
+        public static void SendRequest(string pipeName, UwpRequestType type, int value)
+        {
+            RequestClient client = new RequestClient(pipeName);
             client.Initialize();
             client.SendMessage(new UwpRequest() { ReqType = (int)type, Value = value });
             client.Uninitailze();

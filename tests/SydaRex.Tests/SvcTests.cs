@@ -3,8 +3,6 @@ using System.Threading;
 using Microsoft.Win32;
 using SydaRex.Svc;
 using SydaRex.Svc.RegistryUtil;
-using SydaRex.Util.Communication;
-using SydaRex.Util.Model;
 using SydaRex.Util.Types;
 using SydaRex.Util.Utils;
 using Xunit;
@@ -25,10 +23,7 @@ namespace SydaRex.Tests
 
         static void SendToService(UwpRequestType type, int value)
         {
-            RequestClient client = new RequestClient("A3981C47-6791-4744-9D79-0882448A74A0");
-            client.Initialize();
-            client.SendMessage(new UwpRequest() { ReqType = (int)type, Value = value });
-            client.Uninitailze();
+            ListenerProbe.SendRequest("A3981C47-6791-4744-9D79-0882448A74A0", type, value);
         }
 
         static int WaitForAgcStatus(int expected)
