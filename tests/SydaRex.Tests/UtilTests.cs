@@ -53,6 +53,12 @@ namespace SydaRex.Tests
                 Assert.Equal(42, number);
                 Assert.Equal("Nortazo", text);
                 Assert.False(RegistryUtils.Read(RegistryHive.CurrentUser, key, "Missing", ref number));
+
+                // A subkey is found by its exact name only, not by a name that contains it.
+                Registry.CurrentUser.CreateSubKey(key + @"\Audio").Close();
+                Assert.True(RegistryUtils_.SubKeyExists(RegistryHive.CurrentUser, key, "Audio"));
+                Assert.False(RegistryUtils_.SubKeyExists(RegistryHive.CurrentUser, key, "AudioDevices"));
+                Assert.False(RegistryUtils.SubKeyExists(RegistryHive.CurrentUser, key, "AudioDevices"));
             }
             finally
             {

@@ -300,11 +300,11 @@ namespace SydaRex.Util.Utils
         public static extern int GetDolbySlidingBassStatus(ref int status);
 
         /// <summary>
-        /// A plain string parameter is passed in only. Any value the native side writes into it is
-        /// not copied back to managed code.
+        /// The callee writes the volume into the StringBuilder's buffer, which is copied back to
+        /// managed code. It must not write more than the capacity the caller allocated.
         /// </summary>
         [DllImport(BranoTraUtilSvcDllName, CallingConvention = CallingConvention.Cdecl)]
-        public static extern int GetDolbySlidingBassVolume(string volume);
+        public static extern int GetDolbySlidingBassVolume([MarshalAs(UnmanagedType.LPStr)]System.Text.StringBuilder volume);
 
         [DllImport(BranoTraUtilSvcDllName, CallingConvention = CallingConvention.Cdecl)]
         public static extern int SetDolbySlidingBassVolume(string chNum, string volume);

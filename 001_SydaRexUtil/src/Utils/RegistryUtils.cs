@@ -227,13 +227,12 @@ namespace SydaRex.Util.Utils
                 if (key != null)
                 {
                     registryValueObject = key.GetValue(keyName);
+                    key.Close();
                     if (registryValueObject != null)
                     {
                         value = (T)registryValueObject;
                         ret = true;
                     }
-
-                    key.Close();
                 }
             }
             catch (Exception e)
@@ -425,8 +424,8 @@ namespace SydaRex.Util.Utils
         }
 
         /// <summary>
-        /// Matches when a child key name occurs anywhere in subKey, ignoring case, so "Audio" also
-        /// matches a subKey of "AudioDevice".
+        /// Matches only a child key named exactly subKey, ignoring case, so "Audio" does not
+        /// match a subKey of "AudioDevice".
         /// </summary>
         public static bool SubKeyExists(Microsoft.Win32.RegistryHive  hive, string keyPath, string subKey)
         {
@@ -458,7 +457,7 @@ namespace SydaRex.Util.Utils
                 {
                     foreach (string subkey in regKey.GetSubKeyNames())
                     {
-                        if ((subKey.IndexOf(subkey, 0, StringComparison.CurrentCultureIgnoreCase)) != -1)
+                        if (string.Equals(subKey, subkey, StringComparison.CurrentCultureIgnoreCase))
                         {
                             exists = true;
                             break;

@@ -149,15 +149,15 @@ namespace SydaRex.Util.Utils
                 if (hkey != null)
                 {
                     objStr = hkey.GetValue(keyName);
+                    hkey.Close();
                     if (objStr != null)
                     {
                         // A direct unboxing cast: a DWORD read as long or a string read as int
                         // throws InvalidCastException, which is logged and makes the call return
-                        // false. The key is then not closed.
+                        // false. The key is already closed.
                         value = (T)objStr;
                         retVal = true;
                     }
-                    hkey.Close();
                 }
                 else
                 {
@@ -352,10 +352,9 @@ namespace SydaRex.Util.Utils
                 {
                     foreach (String kt in hkey.GetSubKeyNames())
                     {
-                        // Matches when the requested name contains any existing subkey name,
-                        // case-insensitively, so "Audio" present makes "AudioDevices" report true;
-                        // fullSubKey is never consulted.
-                        if (subKey.IndexOf(kt, StringComparison.CurrentCultureIgnoreCase) != -1)
+                        // Matches only an existing subkey of exactly the requested name,
+                        // case-insensitively; fullSubKey is never consulted.
+                        if (string.Equals(subKey, kt, StringComparison.CurrentCultureIgnoreCase))
                         {
                             retVal = true;
                             break;
