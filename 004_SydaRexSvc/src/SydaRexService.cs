@@ -472,7 +472,7 @@ namespace SydaRex.Svc
 
         private void CompareUwpVersion(string path1, string path2, out string latest)
         {
-            latest = string.Empty;
+            latest = path1;
             NortazoEventLog.LogInfo("Path1:" + path1 + ",       Path2:" + path2);
             try
             {
@@ -485,10 +485,10 @@ namespace SydaRex.Svc
                     {
                         string[] vers1 = version1.Split(new char[] { '.' });
                         string[] vers2 = version2.Split(new char[] { '.' });
-                        for (int i = 0; i < vers1.Length; i++)
+                        for (int i = 0; i < vers1.Length || i < vers2.Length; i++)
                         {
-                            int v1 = int.Parse(vers1[i]);
-                            int v2 = int.Parse(vers2[i]);
+                            int v1 = i < vers1.Length ? int.Parse(vers1[i]) : 0;
+                            int v2 = i < vers2.Length ? int.Parse(vers2[i]) : 0;
                             if (v1 > v2)
                             {
                                 latest = path1;
@@ -691,11 +691,11 @@ namespace SydaRex.Svc
 
                                 Thread.Sleep(200);
                                 // 确认进程是否退出
-                                bool exist = ProcessExistEx(processName);
+                                bool exist = !p.HasExited;
                                 if (exist == true)
                                 {
                                     // 执行强制退出
-                                    ForceKillProcess(processName);
+                                    p.Kill();
                                 }
 
                             }
@@ -815,7 +815,7 @@ namespace SydaRex.Svc
                     manuFactory1 = SDCAUWPPackageMasterName;
                 string entryPath = string.Empty;
 
-                entryPath = FindFiles(new DirectoryInfo(defaultWindowsAppPath), manuFactory1, string.Empty).Find(x => x.ToLower().Contains(UWPPackageMasterName.ToLower()));
+                entryPath = FindFiles(new DirectoryInfo(defaultWindowsAppPath), manuFactory1, string.Empty).Find(x => x.ToLower().Contains(manuFactory1.ToLower()));
 
                 if (string.IsNullOrEmpty(entryPath))
                 {
@@ -1092,6 +1092,7 @@ namespace SydaRex.Svc
             }
             catch (Exception ex)
             {
+                Interlocked.Exchange(ref InTimer, 0);
                 NortazoEventLog.LogInfo(string.Format("Service  _aliveTimer_Elapsed exception:{0}", ex.Message));
             }
         }

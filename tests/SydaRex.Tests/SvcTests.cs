@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using Microsoft.Win32;
 using SydaRex.Svc;
@@ -37,9 +39,24 @@ namespace SydaRex.Tests
             return agc;
         }
 
+        static int CountLogEntries(string folder, string text)
+        {
+            int count = 0;
+            foreach (string file in Directory.GetFiles(folder, "*.log", SearchOption.AllDirectories))
+            {
+                count += File.ReadAllText(file).Contains(text) ? 1 : 0;
+            }
+            return count;
+        }
+
         [Fact]
         public void ServiceWritesAgcRequestsAndIgnoresUnknownOnes()
         {
+            // The service looks for the app's folder under this path, which Mono takes as relative.
+            const string appsFolder = @"C:\Program Files\WindowsApps\";
+            string evlog = Path.Combine(Path.GetTempPath(), "sydarex-evlog-" + Guid.NewGuid());
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + evlog);
+            Directory.CreateDirectory(Path.Combine(appsFolder, "NortazoSA2_1.0.0.0_x64__test"));
             // OnStart names its thread, so it runs on one of its own, as the service controller's.
             StartedService service = new StartedService();
             Thread start = new Thread(service.Start);
@@ -47,6 +64,8 @@ namespace SydaRex.Tests
             start.Join();
             try
             {
+                Assert.True(CountLogEntries(evlog, "Uwp latest path:" + appsFolder + "NortazoSA2_1.0.0.0_x64__test") > 0);
+
                 SendToService(UwpRequestType.MSG_TYPE_SET_AGC_STATUS, 1);
                 Assert.Equal(1, WaitForAgcStatus(1));
                 SendToService(UwpRequestType.MSG_TYPE_SET_AGC_STATUS, 0);
@@ -57,10 +76,21 @@ namespace SydaRex.Tests
                 Assert.Equal(0, WaitForAgcStatus(0));
                 SendToService(UwpRequestType.MSG_TYPE_SET_AGC_STATUS, 1);
                 Assert.Equal(1, WaitForAgcStatus(1));
+
+                // Here each tick of the alive timer fails on a Windows call; the next ticks still
+                // try to start the app.
+                for (int i = 0; i < 100 && CountLogEntries(evlog, "_aliveTimer_Elapsed exception") < 2; i++)
+                {
+                    Thread.Sleep(100);
+                }
+                Assert.True(CountLogEntries(evlog, "_aliveTimer_Elapsed exception") > 1);
             }
             finally
             {
                 Registry.LocalMachine.OpenSubKey(UwpKey, true)?.DeleteValue("AGCStatus", false);
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
+                Directory.Delete(appsFolder, true);
+                Directory.Delete(evlog, true);
             }
         }
 

@@ -95,9 +95,9 @@ namespace SydaRex.Svc.Util
         }
         public void Stop()
         {
-            // Stop does nothing unless Start or an earlier call set isRunning, even when
-            // IsRunning() would report a live process.
-            if (isRunning == true)
+            // Stops whatever IsRunning() reports live, also a service started outside this
+            // instance.
+            if (IsRunning() == true)
             {
                 NortazoEventLog.LogInfo("Stop the Service:" + Name);
                 using (var shell = new ShellExecutor())

@@ -45,9 +45,8 @@ namespace SydaRex.Svc.Util
                     {
                         foreach (var para in paras)
                         {
-                            // Each entry is added as a named switch parameter with no value, e.g.
-                            // "/Service".
-                            shell.AddParameter(para);
+                            // Each entry is passed to the command as written, e.g. "/Service".
+                            shell.AddArgument(para);
                         }
                     }
 
