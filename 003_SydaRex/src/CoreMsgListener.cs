@@ -122,16 +122,14 @@ namespace SydaRex
         public void Dispose()
         {
             NORTAZO_INTERNAL_MSGS.Clear();
-            // The event is set only when items are still queued. The worker then drains them and
-            // sees m_listen false on its next loop check.
+            // The event is always set. The worker then drains what is still queued and sees
+            // m_listen false on its next loop check.
             m_listen = false;
-            if (_msgQueue.Count > 0)
-            {
-                _msgInQEvt.Set();
-            }
+            _msgInQEvt.Set();
             _msgInQEvt.Dispose();
             _reqServer.DoWork -= new EventHandler(OnPipeMsgRecv);
             _reqServer.Uninitialize();
+            DestroyHandle();
         }
 
         public delegate void AppShutdownHandler();

@@ -40,14 +40,13 @@ namespace SydaRex
                 Left = SystemParameters.WorkArea.Width - 415;
                 if (status == 2)
                 {
-                    // In Chinese every status uses the headset image; only the English branch
-                    // varies the icon per status.
-                    icon.Source = new BitmapImage(new Uri(headSetImg));
+                    // Each status has the same icon as in the English branch.
+                    icon.Source = new BitmapImage(new Uri(headPhoneImg));
                     description.Text = "音频设备已插入";
                 }
                 else if (status == 1)
                 {
-                    icon.Source = new BitmapImage(new Uri(headSetImg));
+                    icon.Source = new BitmapImage(new Uri(microPhoneImg));
                     description.Text = "音频设备已插入";
                 }
                 else if (status == 128)

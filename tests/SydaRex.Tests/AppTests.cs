@@ -1,8 +1,12 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using SydaRex.AudioConfig;
 using SydaRex.ChannelModeUtil;
 using SydaRex.Localization;
 using SydaRex.Model;
+using SydaRex.NotificationMsg;
 using SydaRex.Util.Types;
 using SydaRex.Util.Utils;
 using Xunit;
@@ -108,6 +112,32 @@ namespace SydaRex.Tests
             rear.Initialize();
             Assert.False(rear.IsActive);
             Assert.Equal(0, rear.VolProperty.Value);
+        }
+
+        [Fact]
+        public void NotificationManagerShowsEveryQueuedMessage()
+        {
+            string log = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("SYDAREX_LOG", log);
+            try
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    NotificationMsgManager.TheManager.Add(new NotificationMsg.NotificationMsg() { Msg = "Plug", TagID = "Jack" + i });
+                }
+                int shown = 0;
+                for (int i = 0; i < 50 && shown < 3; i++)
+                {
+                    Thread.Sleep(100);
+                    shown = File.ReadAllLines(log).Count(line => line.Contains("Toast Show"));
+                }
+                Assert.Equal(3, shown);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SYDAREX_LOG", null);
+                File.Delete(log);
+            }
         }
 
         [Fact]

@@ -291,17 +291,14 @@ namespace SydaRex.Util.Definitions
             NORTAZO_INTERNAL_MSGS.Clear();
 
             m_listen = false;
-            if (_msgQueue.Count > 0)
-            {
-                // Wakes the worker so it can see m_listen is false; with an empty queue no wake-up
-                // is sent.
-                _msgInQEvt.Set();
-            }
+            // Wakes the worker so it can see m_listen is false, also with an empty queue.
+            _msgInQEvt.Set();
             _msgInQEvt.Dispose();
 
             // Unhooked before shutting down the server so no more requests get queued.
             _reqServer.DoWork -= OnPipeMsgRecv;
             _reqServer.Uninitialize();
+            DestroyHandle();
         }
         #endregion
     }

@@ -19,9 +19,10 @@ namespace SydaRex.FunctionWindow
         {
             InitializeComponent();
 
-            // The handler is removed only in BtnClick; if the window is closed some other way, the
-            // static event keeps a reference to it.
+            // The handler is removed when the window closes, by a button or any other way, so the
+            // static event keeps no reference to it.
             MainWindow.OnLanguageChanged += OnLanguageChangedEvent;
+            Closed += (sender, e) => MainWindow.OnLanguageChanged -= OnLanguageChangedEvent;
         }
 
         private void OnLanguageChangedEvent(string language)

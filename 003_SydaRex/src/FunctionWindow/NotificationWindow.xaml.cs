@@ -43,6 +43,7 @@ namespace SydaRex.FunctionWindow
             InitializeComponent();
 
             MainWindow.OnLanguageChanged += OnLanguageChangedEvent;
+            Closed += (sender, e) => MainWindow.OnLanguageChanged -= OnLanguageChangedEvent;
         }
 
         private void BtnClick(object sender, RoutedEventArgs e)

@@ -43,10 +43,8 @@ namespace SydaRex.Model
             {
                 DriverHelper.GetVolume((int)this.EndpointFactor, ref vol);
                 DriverHelper.GetMute((int)this.EndpointFactor, ref mute);
-                // IsActive is only ever set to true here, so an inactive result keeps the earlier
-                // value.
-                this.IsActive = isActive;
             }
+            this.IsActive = isActive;
             VolProperty.Value = vol;
             VolProperty.IsActive = this.IsActive;
             MuteProperty.Value = mute;

@@ -51,7 +51,7 @@ namespace SydaRex.NotificationMsg
             if (msg != null)
             {
                 _msgQueue.Enqueue(msg);
-                // Wakes the worker, which takes at most one message from the queue per wake.
+                // Wakes the worker, which empties the queue on each wake.
                 _autoEvent.Set();
             }
         }
@@ -62,7 +62,7 @@ namespace SydaRex.NotificationMsg
             {
                 // Blocks until Add or Dispose signals the event.
                 _autoEvent.WaitOne();
-                if (this._msgQueue.Count > 0)
+                while (this._msgQueue.Count > 0)
                 {
                     try
                     {
@@ -130,12 +130,14 @@ namespace SydaRex.NotificationMsg
             }
         }
         /// <summary>
-        /// Sets the event before disposing it, so a worker blocked in WaitOne is released.
+        /// Sets the quit flag and the event before disposing it, so a worker blocked in WaitOne is
+        /// released and ends.
         /// </summary>
         public void Dispose()
         {
             if (this._autoEvent != null)
             {
+                this._quit = true;
                 this._autoEvent.Set();
                 this._autoEvent.Dispose();
             }

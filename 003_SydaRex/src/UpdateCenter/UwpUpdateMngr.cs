@@ -120,7 +120,8 @@ namespace SydaRex.UpdateCenter
             }
             catch (Exception ex)
             {
-                // Unrecoverable exceptions are handled internally inside this function.
+                // Unrecoverable exceptions are handled internally inside this function and logged.
+                CalmeVo.LogError("Uwp update exception:" + ex.Message, "DownloadAndInstallAllUpdatesInBackgroundAsync");
             }
         }
 
