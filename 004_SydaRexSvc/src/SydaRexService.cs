@@ -544,7 +544,9 @@ namespace SydaRex.Svc
         {
             try
             {
-                Thread.CurrentThread.Name = "MainThread";
+                // OnStart may already have named this thread, and a name can be set only once.
+                if (Thread.CurrentThread.Name == null)
+                    Thread.CurrentThread.Name = "MainThread";
                 NortazoEventLog.LogInfo(string.Format("[{0}]Service OnStop.", DateTime.Now));
 
                 ReleaseServiceResource();

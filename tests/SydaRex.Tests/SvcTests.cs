@@ -15,9 +15,18 @@ namespace SydaRex.Tests
     {
         class StartedService : SydaRexService
         {
-            public void Start()
+            public readonly ManualResetEvent Started = new ManualResetEvent(false);
+            public readonly ManualResetEvent StopNow = new ManualResetEvent(false);
+
+            /// <summary>
+            /// Starts, and later stops, on one thread of its own, as mono-service does.
+            /// </summary>
+            public void Run()
             {
                 OnStart(new string[0]);
+                Started.Set();
+                StopNow.WaitOne();
+                OnStop();
             }
         }
 
@@ -57,11 +66,10 @@ namespace SydaRex.Tests
             string evlog = Path.Combine(Path.GetTempPath(), "sydarex-evlog-" + Guid.NewGuid());
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + evlog);
             Directory.CreateDirectory(Path.Combine(appsFolder, "NortazoSA2_1.0.0.0_x64__test"));
-            // OnStart names its thread, so it runs on one of its own, as the service controller's.
             StartedService service = new StartedService();
-            Thread start = new Thread(service.Start);
-            start.Start();
-            start.Join();
+            Thread main = new Thread(service.Run) { IsBackground = true };
+            main.Start();
+            service.Started.WaitOne();
             try
             {
                 Assert.True(CountLogEntries(evlog, "Uwp latest path:" + appsFolder + "NortazoSA2_1.0.0.0_x64__test") > 0);
@@ -84,6 +92,11 @@ namespace SydaRex.Tests
                     Thread.Sleep(100);
                 }
                 Assert.True(CountLogEntries(evlog, "_aliveTimer_Elapsed exception") > 1);
+
+                // OnStop runs on the thread that OnStart named and releases what Init took.
+                service.StopNow.Set();
+                main.Join();
+                Assert.Equal(1, CountLogEntries(evlog, "Service ReleaseServiceResource handle done"));
             }
             finally
             {
