@@ -10,6 +10,7 @@ using SydaRex.Util;
 using SydaRex.UpdateCenter;
 using SydaRex.WindowsEventListener;
 using System.Security.Principal;
+using SydaRex.Util.Types;
 using SydaRex.Util.Utils;
 using SydaRex.AudioConfig;
 
@@ -113,10 +114,10 @@ namespace SydaRex
                         }
                         else
                         {
-                            var wParam = 1;
-                            // wParam 1 is the listener's activate message, so a hidden first
-                            // instance shows its window; lParam 61423 is not read for it.
-                            var lParam = 61423;
+                            var wParam = (int)NortazoCoreMsgType.NORTAZO_SERVICE_PREPARE_ACTIVE;
+                            // wParam is the listener's activate message, so a hidden first instance
+                            // shows its window; lParam, the close marker, is not read for it.
+                            var lParam = (int)CloseUwpCode.VERIFY_CODE;
                             if (WindowHelper.PostMessage((IntPtr)WindowHelper.HWND_BROADCAST, App.NORTAZO_INTERNAL_MSG, new IntPtr(wParam), new IntPtr(lParam)) == true)
                             {
                             }

@@ -218,7 +218,7 @@ namespace SydaRex
                                             // Shutdown is raised only for this exact lParam, the
                                             // marker of the service's close request, so any other
                                             // shutdown payload is ignored.
-                                            if (item.LParam == new IntPtr(61423))
+                                            if (item.LParam == new IntPtr((int)CloseUwpCode.VERIFY_CODE))
                                             {
                                                 AppShutdownEvent.Invoke();
                                             }

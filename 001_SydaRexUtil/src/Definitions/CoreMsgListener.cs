@@ -126,7 +126,7 @@ namespace SydaRex.Util.Definitions
                                     case NortazoCoreMsgType._Nortazo_ShutDown_Msg:
                                         // Shutdown is raised only when LParam equals this exact
                                         // marker; any other value is ignored.
-                                        if (msg.LParam == new IntPtr(0xEFEF))
+                                        if (msg.LParam == new IntPtr((int)CloseUwpCode.VERIFY_CODE))
                                         {
                                             AppShutdownEvent?.Invoke();
                                         }
@@ -249,9 +249,8 @@ namespace SydaRex.Util.Definitions
                             break;
                         case UwpRequestType.AGC:
                             {
-                                // Placed in WParam, so this number must match the AGC member of
-                                // NortazoCoreMsgType for the worker to route it.
-                                winMsg = 13;
+                                // Placed in WParam, where the worker routes it by NortazoCoreMsgType.
+                                winMsg = (int)NortazoCoreMsgType._Nortazo_AGC_STATE_CHANGED_MSG;
                                 value = uwpRequest.Value;
                             }
                             break;
@@ -259,10 +258,9 @@ namespace SydaRex.Util.Definitions
                             break;
                         case UwpRequestType.Shutdown:
                             {
-                                // Must match the shutdown member of NortazoCoreMsgType; the
-                                // worker raises shutdown only if the value is also the 0xEFEF
+                                // The worker raises shutdown only if the value is also the 0xEFEF
                                 // marker.
-                                winMsg = 12;
+                                winMsg = (int)NortazoCoreMsgType._Nortazo_ShutDown_Msg;
                                 value = uwpRequest.Value;
                             }
                             break;

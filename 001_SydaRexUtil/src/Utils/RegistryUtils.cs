@@ -260,7 +260,7 @@ namespace SydaRex.Util.Utils
                 Int32 result = -1;
 				result = RegOpenKeyEx(HKEY_USERS, keyPath, 0, KEY_READ | KEY_WOW64_64KEY, out keyHandle);
 
-				if (result == 0)
+				if (result == ERROR_SUCCESS)
 				{
                     if (GetRegDwordValue(keyHandle, keyName, ref value))
                     {
@@ -297,7 +297,7 @@ namespace SydaRex.Util.Utils
 			{
 				pValue = Marshal.AllocHGlobal(pSize);
 				retVal = RegQueryValueEx(pKey, valName, 0, ref pType, pValue, ref pSize);
-				if (retVal == 0) //  ERROR_SUCCESS   0
+				if (retVal == ERROR_SUCCESS)
 				{
 					// Checking the type guards ReadInt32 from reading a buffer holding some other
 					// kind, such as a short string.

@@ -90,9 +90,9 @@ namespace SydaRex.Util.Utils
                 return result;
             }
             catch (Exception) { }
-            // Returns 0, the same as ERROR_SUCCESS, when the call throws, so callers cannot tell
-            // this case from a successful open by the result alone.
-            return 0;
+            // Returns ERROR_SUCCESS when the call throws, so callers cannot tell this case from a
+            // successful open by the result alone.
+            return ERROR_SUCCESS;
         }
 
         public static IntPtr GetHiveAsInt32(RegistryHive hive)
@@ -215,7 +215,7 @@ namespace SydaRex.Util.Utils
                 // The second call fills the buffer; the type is checked afterwards, so a non-DWORD
                 // value of any size is read but ignored and val keeps its prior contents.
                 ret = RegQueryValueEx(pKey, valName, 0, ref KeyType, valueData, ref size);
-                if (ret == 0)
+                if (ret == ERROR_SUCCESS)
                 {
                     if (RegistryValueKind.DWord == KeyType)
                     {
