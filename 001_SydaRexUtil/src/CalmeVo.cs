@@ -18,15 +18,15 @@ namespace SydaRex.Util
         {
             // Level 0 is error, 1 warn, 2 info; the native side receives this integer, so the
             // mapping must stay in step with the library.
-            NortazoFileLogMsg(0, function, linenumber + 0, message);
+            NortazoFileLogMsg(0, function, linenumber, message);
         }
         public static void LogWarn(string message, [CallerMemberName] string function = "", [CallerLineNumber] int linenumber = 0)
         {
-            NortazoFileLogMsg(1, function, linenumber + 0, message);
+            NortazoFileLogMsg(1, function, linenumber, message);
         }
         public static void LogInfo(string message, [CallerMemberName] string function = "", [CallerLineNumber] int linenumber = 0)
         {
-            NortazoFileLogMsg(2, function, linenumber + 0, message);
+            NortazoFileLogMsg(2, function, linenumber, message);
         }
         public static void LogInfoIf(bool condition, string msg, [CallerMemberName] string function = "", [CallerLineNumber] int linenumber = 0)
         {

@@ -41,9 +41,9 @@ namespace SydaRex.Launcher
 
                     // The switches are matched by substring within the first argument only. /gui
                     // and /silentrec ignore case, but /check must be lower case.
-                    if (e.Args.Length >= 1 && e.Args[0].ToLower().Contains("/gui") ? true : false) bShow = true;
-                    if (e.Args.Length >= 1 && e.Args[0].Contains("/check") ? true : false) bCheck = true;
-                    if (e.Args.Length >= 1 && e.Args[0].ToLower().Contains("/silentrec") ? true : false) bSilent = true;
+                    if (e.Args.Length >= 1 && e.Args[0].ToLower().Contains("/gui")) bShow = true;
+                    if (e.Args.Length >= 1 && e.Args[0].Contains("/check")) bCheck = true;
+                    if (e.Args.Length >= 1 && e.Args[0].ToLower().Contains("/silentrec")) bSilent = true;
 
                     //$BE,@Z$JBP1~(B ./SydaRex.Launcher.exe /gui
                     if (bShow)
@@ -140,7 +140,7 @@ namespace SydaRex.Launcher
                 {
                     ptr = await Task.Run(() => appActiveManager.ActivateApplication(strAumid, null, ActivateOptions.NoErrorUI, out pid));
                 }
-                bRet = (IntPtr.Zero == ptr) ? true : false;
+                bRet = IntPtr.Zero == ptr;
             }
             catch (Exception ex)
             {

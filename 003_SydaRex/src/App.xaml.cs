@@ -39,7 +39,7 @@ namespace SydaRex
                 WindowsIdentity windowsIdentity = WindowsIdentity.GetCurrent();
                 string userName = windowsIdentity.Name;
                 string userIdentity = windowsIdentity.User.ToString();
-                string dirPath = Assembly.GetExecutingAssembly().Location.ToString();
+                string dirPath = Assembly.GetExecutingAssembly().Location;
                 CalmeVo.LogInfo("CurrentWorkingDir:" + dirPath, "OnStartup");
                 CalmeVo.LogInfo("UserName:" + userName + ", UserIdentity:" + userIdentity, "OnStartup");
 
@@ -51,7 +51,7 @@ namespace SydaRex
                 {
                     // Even when the mutex is new, a second process already running under the same
                     // name marks this start as not the first.
-                    createdNew = (myProcess.Length > 1) ? false : true;
+                    createdNew = myProcess.Length <= 1;
                 }
                 // If only one matching process exists and ProcessNoRunningMonitor reports a
                 // waiting one, this start is treated as first. This can override a mutex that
@@ -118,9 +118,7 @@ namespace SydaRex
                             // wParam is the listener's activate message, so a hidden first instance
                             // shows its window; lParam, the close marker, is not read for it.
                             var lParam = (int)CloseUwpCode.VERIFY_CODE;
-                            if (WindowHelper.PostMessage((IntPtr)WindowHelper.HWND_BROADCAST, App.NORTAZO_INTERNAL_MSG, new IntPtr(wParam), new IntPtr(lParam)) == true)
-                            {
-                            }
+                            WindowHelper.PostMessage((IntPtr)WindowHelper.HWND_BROADCAST, App.NORTAZO_INTERNAL_MSG, new IntPtr(wParam), new IntPtr(lParam));
                         }
                     }
                     // The pause gives the broadcast and the window activation time before this

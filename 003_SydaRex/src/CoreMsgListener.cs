@@ -150,7 +150,7 @@ namespace SydaRex
                         Message item;
                         // Only this worker dequeues, so Count above zero means TryDequeue should
                         // succeed. The check still guards the read.
-                        if (true == _msgQueue.TryDequeue(out item))
+                        if (_msgQueue.TryDequeue(out item))
                         {
                             // A zero WParam means no message type was mapped, so the item is
                             // dropped without counting towards jackId.

@@ -204,7 +204,7 @@ namespace SydaRex.Svc
             {
                 if (args.AppDiagnosticInfo != null)
                 {
-                    string appName = args.AppDiagnosticInfo.AppInfo.PackageFamilyName.ToString();
+                    string appName = args.AppDiagnosticInfo.AppInfo.PackageFamilyName;
                     if (appName.Contains("Nortazo"))
                     {
                         Thread.CurrentThread.Name = "AppRemovedThread";
@@ -234,7 +234,7 @@ namespace SydaRex.Svc
             {
                 if (args.AppDiagnosticInfo != null)
                 {
-                    string appName = args.AppDiagnosticInfo.AppInfo.PackageFamilyName.ToString();
+                    string appName = args.AppDiagnosticInfo.AppInfo.PackageFamilyName;
                     if (appName.Contains("Nortazo"))
                     {
                         Thread.CurrentThread.Name = "AppAddedThread";
@@ -292,7 +292,7 @@ namespace SydaRex.Svc
 
                     UwpRequest request = new UwpRequest();
                     request.ReqType = (int)UwpRequestType.MSG_TYPE_SET_AGC_STATUS;
-                    request.Value = (int)args.valueAfter;
+                    request.Value = args.valueAfter;
 
                     _client.SendMessage(request);
 
@@ -741,10 +741,10 @@ namespace SydaRex.Svc
                 }
                 foreach (var item in outPutStrings)
                 {
-                    if (item.ToString().ToUpper().Contains("NORTAZO"))
+                    if (item.ToUpper().Contains("NORTAZO"))
                     {
-                        sb.AppendLine(item.ToString());
-                        NortazoEventLog.LogInfo(string.Format("FindUWPInstallPathByRunScript UWP SoftWare install package name:{0}", item.ToString()));
+                        sb.AppendLine(item);
+                        NortazoEventLog.LogInfo(string.Format("FindUWPInstallPathByRunScript UWP SoftWare install package name:{0}", item));
                     }
                 }
                 installPath = sb.ToString();
@@ -752,7 +752,7 @@ namespace SydaRex.Svc
 
                 if (string.IsNullOrEmpty(installPath))
                 {
-                    NortazoEventLog.LogInfo(string.Format("FindUWPInstallPathByRunScript UWP SoftWare install package not finded."));
+                    NortazoEventLog.LogInfo("FindUWPInstallPathByRunScript UWP SoftWare install package not finded.");
                 }
                 return installPath;
             }
@@ -778,7 +778,7 @@ namespace SydaRex.Svc
                     manuFactory1 = SDCAUWPPackageMasterName;
                 List<string> findedPackageList = new List<string>();
                 string child = string.Empty;
-                string strKeyPath1 = RegistryUtils.GetRegistryFullPathByKeyValue<string>(Microsoft.Win32.RegistryHive.LocalMachine, string.Format(@"SOFTWARE\Classes\Local Settings\Software\Microsoft\Windows\CurrentVersion\AppModel\PackageRepository\Packages"), @"Path", manuFactory1);
+                string strKeyPath1 = RegistryUtils.GetRegistryFullPathByKeyValue<string>(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Classes\Local Settings\Software\Microsoft\Windows\CurrentVersion\AppModel\PackageRepository\Packages", @"Path", manuFactory1);
                 if (!string.IsNullOrEmpty(strKeyPath1) && strKeyPath1.ToLower().Contains(manuFactory1.ToLower()))
                 {
                     DirectoryInfo dirInfo = new System.IO.DirectoryInfo(strKeyPath1);
@@ -792,7 +792,7 @@ namespace SydaRex.Svc
                 if (string.IsNullOrEmpty(child) || !child.ToLower().Contains(manuFactory1.ToLower()))
                 {
                     child = string.Empty;
-                    NortazoEventLog.LogInfo(string.Format("FindUWPInstallPathByRegistry UWP SoftWare install package not finded."));
+                    NortazoEventLog.LogInfo("FindUWPInstallPathByRegistry UWP SoftWare install package not finded.");
                 }
                 return child;
             }
@@ -821,7 +821,7 @@ namespace SydaRex.Svc
 
                 if (string.IsNullOrEmpty(entryPath))
                 {
-                    NortazoEventLog.LogInfo(string.Format("FindUWPInstallPathByFilePath UWP SoftWare install package not finded."));
+                    NortazoEventLog.LogInfo("FindUWPInstallPathByFilePath UWP SoftWare install package not finded.");
                 }
                 else
                 {
@@ -852,7 +852,7 @@ namespace SydaRex.Svc
                     foreach (var d in directory.GetDirectories())     //GetDirectories方法返回当前目录下的所有文件夹
                     {
                         if (d.Name.Contains(subName) || d.Name.ToLower().Contains(subName.ToLower()))
-                            tmpPathList.Add(d.Name.ToString());
+                            tmpPathList.Add(d.Name);
                     }
                 }
                 else if (pattern.Trim() != string.Empty && directory.GetFiles(pattern).Length != 0)                     //判断该文件夹下是否存在文件
@@ -860,7 +860,7 @@ namespace SydaRex.Svc
                     foreach (FileInfo f in directory.GetFiles(pattern))  //GetFiles方法返回当前目录下的所有pattern的文件
                     {
                         if (f.Name.Contains(subName) || f.Name.ToLower().Contains(subName.ToLower()))
-                            tmpPathList.Add(f.Name.ToString().Substring(0, f.Name.ToString().Length - pattern.Length + 1));
+                            tmpPathList.Add(f.Name.Substring(0, f.Name.Length - pattern.Length + 1));
                     }
                 }
 
@@ -1050,7 +1050,7 @@ namespace SydaRex.Svc
                     _aliveTimer.Start();
                 }
 
-                NortazoEventLog.LogInfo(string.Format("The AliveTimer start."));
+                NortazoEventLog.LogInfo("The AliveTimer start.");
             }
             catch (Exception ex)
             {
@@ -1107,7 +1107,7 @@ namespace SydaRex.Svc
                 _aliveTimer.Close();
                 _aliveTimer.Dispose();
                 _aliveTimer = null;
-                NortazoEventLog.LogInfo(string.Format("AliveTimer Dispose."));
+                NortazoEventLog.LogInfo("AliveTimer Dispose.");
             }
         }
         #endregion

@@ -84,8 +84,8 @@ namespace SydaRex.Util.Definitions
                             {
                                 // Assumes both parameters fit in 32 bits; the cast throws on
                                 // overflow, and the catch below logs it and goes on.
-                                int msgID = (int)(IntPtr)msg.WParam;
-                                int value = (int)(IntPtr)msg.LParam;
+                                int msgID = (int)msg.WParam;
+                                int value = (int)msg.LParam;
 
                                 NortazoCoreMsgType type = (NortazoCoreMsgType)msgID;
                                 CalmeVo.LogVerbose("MsgType:" + type.ToString(), "HandleMsgInQ");

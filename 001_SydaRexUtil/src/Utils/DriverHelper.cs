@@ -567,7 +567,7 @@ namespace SydaRex.Util.Utils
             bool bRet = false;
             if (SupportResetAudioSvc(ref support) == 0)
             {
-                bRet = (support == 1) ? true : false;
+                bRet = support == 1;
             }
 
             // Because bRet folds in the support flag, the FAILED message is also logged when the

@@ -407,7 +407,7 @@ namespace SydaRex.Util.Utils
 
                 if (regKey != null)
                 {
-                    exists = regKey.GetValue(key) != null ? true : false;
+                    exists = regKey.GetValue(key) != null;
                     regKey.Close();
                 }
             }

@@ -308,7 +308,7 @@ namespace SydaRex.Util.Utils
                 if (hkey != null)
                 {
                     // Despite the name, checks for a value named key inside keyPath, not a subkey.
-                    retVal = (hkey.GetValue(key) == null ? false : true);
+                    retVal = hkey.GetValue(key) != null;
                     hkey.Close();
                 }
             }

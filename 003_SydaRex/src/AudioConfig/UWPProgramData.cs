@@ -98,7 +98,7 @@ namespace SydaRex.AudioConfig
                 {
                     m_FileStream.Close();
                 }
-                LogError($"{ex.Message}");
+                LogError(ex.Message);
                 return default(T);
             }
         }
@@ -126,7 +126,7 @@ namespace SydaRex.AudioConfig
                 {
                     m_FileStream.Close();
                 }
-                LogError($"{ex.Message}");
+                LogError(ex.Message);
             }
         }
     }

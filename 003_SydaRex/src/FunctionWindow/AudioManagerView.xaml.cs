@@ -411,7 +411,7 @@ namespace SydaRex.FunctionWindow
             // Throws if no element has this name, because the cast result is used straight away.
             Slider chnSlider = (Slider)this.FindName(strChnName);
 
-            chnSlider.Value = (double)(chnVolumn * 100);
+            chnSlider.Value = chnVolumn * 100;
         }
 
         private void SetChnVolumnShow(string strChnSliderName, float chnVolumn)

@@ -110,7 +110,7 @@ namespace SydaRex.Svc.Util
                     {
                         System.Diagnostics.Process[] processes = System.Diagnostics.Process.GetProcessesByName(Name);
                         // isRunning stays true if any process named Name survives Stop-Service.
-                        if (processes == null || (processes != null && processes.Length == 0))
+                        if (processes == null || processes.Length == 0)
                         {
                             isRunning = false;
                             NortazoEventLog.LogInfo("ComService::Stop() Service:" + Name + " is Stopped.");
