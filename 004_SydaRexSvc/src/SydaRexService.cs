@@ -149,7 +149,6 @@ namespace SydaRex.Svc
         ///-------------------------------------------------------------------------------------------------
         private bool ProcessExist(string name, int millisecondTimeout, string currentSessionUserName)
         {
-            int count = 0;
             bool ret = false;
             Stopwatch st = new Stopwatch();
             while (!ret)
@@ -163,7 +162,6 @@ namespace SydaRex.Svc
                 {
                     break;
                 }
-                count++;
             }
             return ret;
         }
@@ -600,7 +598,7 @@ namespace SydaRex.Svc
                     {
                         string parm = "/service/StartWithoutResetVolume:" + startWithoutResetVolume.ToString();
                         string aumid = AppxPfn + "!" + AppName;
-                        bool launchRet = LaunchUwpApp(aumid, parm);
+                        LaunchUwpApp(aumid, parm);
 
                         retProcExist = ProcessExist(AppName, 1000, _sessionUserName);
                     }
@@ -693,8 +691,7 @@ namespace SydaRex.Svc
 
                                 Thread.Sleep(200);
                                 // 确认进程是否退出
-                                bool exist = !p.HasExited;
-                                if (exist == true)
+                                if (!p.HasExited)
                                 {
                                     // 执行强制退出
                                     p.Kill();
@@ -815,9 +812,7 @@ namespace SydaRex.Svc
                     manuFactory1 = UWPPackageMasterName;
                 else
                     manuFactory1 = SDCAUWPPackageMasterName;
-                string entryPath = string.Empty;
-
-                entryPath = FindFiles(new DirectoryInfo(defaultWindowsAppPath), manuFactory1, string.Empty).Find(x => x.ToLower().Contains(manuFactory1.ToLower()));
+                string entryPath = FindFiles(new DirectoryInfo(defaultWindowsAppPath), manuFactory1, string.Empty).Find(x => x.ToLower().Contains(manuFactory1.ToLower()));
 
                 if (string.IsNullOrEmpty(entryPath))
                 {

@@ -120,9 +120,7 @@ namespace SydaRex.Util.Utils
         /// </summary>
         public static Int32 OpenKeyForNotification(Microsoft.Win32.RegistryHive hive, string key, ref IntPtr handle)
         {
-            var hiveAsInt32 = GetHiveAsInt32(hive);
-
-            return OpenKeyForNotification(hiveAsInt32, key, ref handle);
+            return OpenKeyForNotification(GetHiveAsInt32(hive), key, ref handle);
         }
 
         /// <summary>
@@ -257,8 +255,7 @@ namespace SydaRex.Util.Utils
 				IntPtr keyHandle = IntPtr.Zero;
 
                 // Open the key.
-                Int32 result = -1;
-				result = RegOpenKeyEx(HKEY_USERS, keyPath, 0, KEY_READ | KEY_WOW64_64KEY, out keyHandle);
+                Int32 result = RegOpenKeyEx(HKEY_USERS, keyPath, 0, KEY_READ | KEY_WOW64_64KEY, out keyHandle);
 
 				if (result == ERROR_SUCCESS)
 				{

@@ -72,8 +72,7 @@ namespace SydaRex.Util.Utils
         /// </summary>
         public static int OpenKeyForNotification(RegistryHive hive, string key, ref IntPtr handle)
         {
-            IntPtr HKLM = GetHiveAsInt32(hive);
-            return OpenKeyForNotification(HKLM, key, ref handle);
+            return OpenKeyForNotification(GetHiveAsInt32(hive), key, ref handle);
         }
 
         private static int OpenKeyForNotification(IntPtr hive, string key, ref IntPtr handle)
@@ -159,9 +158,6 @@ namespace SydaRex.Util.Utils
                         retVal = true;
                     }
                 }
-                else
-                {
-                }
             }
             catch (Exception ex)
             {
@@ -179,18 +175,14 @@ namespace SydaRex.Util.Utils
             try
             {
                 IntPtr pKey = IntPtr.Zero;
-                int hresult = -1;
                 // Opens under HKEY_USERS with the 64-bit view, so keyPath must start with a user
                 // SID or another HKEY_USERS child.
-                hresult = RegOpenKeyEx(HKEY_USERS, keyPath, 0, KEY_READ + KEY_WOW64_64KEY, out pKey);
+                int hresult = RegOpenKeyEx(HKEY_USERS, keyPath, 0, KEY_READ + KEY_WOW64_64KEY, out pKey);
                 if (hresult == ERROR_SUCCESS)
                 {
                     if (SydaRex.Util.Utils.RegistryUtils_.GetRegDwordValue(pKey, keyName, ref value))
                     {
                         retVal = true; // we have some value :-)
-                    }
-                    else
-                    {
                     }
                 }
                 // Runs even when the open failed, in which case pKey is still IntPtr.Zero.
@@ -317,9 +309,6 @@ namespace SydaRex.Util.Utils
                 SydaRex.Util.CalmeVo.LogError(ex.Message);
             }
 
-            if (!retVal)
-            {
-            }
             return retVal;
         }
 
@@ -368,9 +357,6 @@ namespace SydaRex.Util.Utils
                 SydaRex.Util.CalmeVo.LogError(ex.Message);
             }
 
-            if (!retVal)
-            {
-            }
             return retVal;
         }
     }

@@ -59,7 +59,7 @@ namespace SydaRex.Svc.Util
                         }
                     }
 
-                    var tmpResults = shell.Invoke();
+                    shell.Invoke();
                     results = true;
                 }
             }
