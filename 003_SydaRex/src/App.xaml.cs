@@ -78,9 +78,9 @@ namespace SydaRex
                     //Msg pump init
                     listener = new CoreMsgListener();
                     listener.AppShutdownEvent += OnAppShutdown;
-                    IList<int> TestMsg = new List<int>();
-                    TestMsg.Add(NORTAZO_INTERNAL_MSG);
-                    listener.Init(TestMsg);
+                    IList<int> internalMsgs = new List<int>();
+                    internalMsgs.Add(NORTAZO_INTERNAL_MSG);
+                    listener.Init(internalMsgs);
 
                     //Initialize the main window 
                     window = new MainWindow();

@@ -348,16 +348,16 @@ namespace SydaRex.Svc
         private string GetUWPInstalledPath()
         {
             string retPath = string.Empty;
-            string findedManuFactory = string.Empty;
+            string foundPackages = string.Empty;
             List<string> lPaths = new List<string>();
             /* Find installed UWP AppName.exe Start */
             /* 1.Find UWP AppName.exe installed path By Registry. */
             #region find by Registry
             try
             {
-                if (string.IsNullOrEmpty(findedManuFactory))
+                if (string.IsNullOrEmpty(foundPackages))
                 {
-                    findedManuFactory = FindUWPInstallPathByRegistry();
+                    foundPackages = FindUWPInstallPathByRegistry();
                 }
             }
             catch (Exception ex)
@@ -369,9 +369,9 @@ namespace SydaRex.Svc
             /* 2.Not found by Registry, Find UWP AppName.exe installed path By File path. */
             try
             {
-                if (string.IsNullOrEmpty(findedManuFactory))
+                if (string.IsNullOrEmpty(foundPackages))
                 {
-                    findedManuFactory = FindUWPInstallPathByFilePath();
+                    foundPackages = FindUWPInstallPathByFilePath();
                 }
             }
             catch (Exception ex)
@@ -382,9 +382,9 @@ namespace SydaRex.Svc
             /* 3.Not found by FilePath, Find UWP AppName.exe installed path By Script. */
             try
             {
-                if (string.IsNullOrEmpty(findedManuFactory))
+                if (string.IsNullOrEmpty(foundPackages))
                 {
-                    findedManuFactory = FindUWPInstallPathByRunScript();
+                    foundPackages = FindUWPInstallPathByRunScript();
                 }
             }
             catch (Exception ex)
@@ -394,9 +394,9 @@ namespace SydaRex.Svc
             /*****************************/
             /* Find installed UWP AppName.exe End */
 
-            if (!string.IsNullOrEmpty(findedManuFactory))
+            if (!string.IsNullOrEmpty(foundPackages))
             {
-                string[] paths = findedManuFactory.Split(new char[] { ':', '\n' });
+                string[] paths = foundPackages.Split(new char[] { ':', '\n' });
                 foreach (var item in paths)
                 {
                     if (item.ToUpper().Contains("NORTAZO"))
@@ -726,15 +726,15 @@ namespace SydaRex.Svc
             try
             {
                 string cmd = "Get-appxpackage";
-                string startDirectory = "AllUsers";
+                string allUsers = "AllUsers";
                 List<string> outPutStrings = new List<string>();
                 StringBuilder sb = new StringBuilder();
                 string installPath = string.Empty;
 
-                using (var udfCreateWriteFie = new ShellExecutor())
+                using (var shellExecutor = new ShellExecutor())
                 {
                     /* UWP 程序搜索全部用户 */
-                    udfCreateWriteFie.RunShell(cmd, startDirectory, outPutStrings);
+                    shellExecutor.RunShell(cmd, allUsers, outPutStrings);
                 }
                 foreach (var item in outPutStrings)
                 {
@@ -768,25 +768,25 @@ namespace SydaRex.Svc
             try
             {
                 // 判断是否安装APP
-                string manuFactory1 = "";
+                string packageMasterName = "";
                 if (!IsSDCA)
-                    manuFactory1 = UWPPackageMasterName;
+                    packageMasterName = UWPPackageMasterName;
                 else
-                    manuFactory1 = SDCAUWPPackageMasterName;
+                    packageMasterName = SDCAUWPPackageMasterName;
                 List<string> findedPackageList = new List<string>();
                 string child = string.Empty;
-                string strKeyPath1 = RegistryUtils.GetRegistryFullPathByKeyValue<string>(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Classes\Local Settings\Software\Microsoft\Windows\CurrentVersion\AppModel\PackageRepository\Packages", @"Path", manuFactory1);
-                if (!string.IsNullOrEmpty(strKeyPath1) && strKeyPath1.ToLower().Contains(manuFactory1.ToLower()))
+                string strKeyPath1 = RegistryUtils.GetRegistryFullPathByKeyValue<string>(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Classes\Local Settings\Software\Microsoft\Windows\CurrentVersion\AppModel\PackageRepository\Packages", @"Path", packageMasterName);
+                if (!string.IsNullOrEmpty(strKeyPath1) && strKeyPath1.ToLower().Contains(packageMasterName.ToLower()))
                 {
                     DirectoryInfo dirInfo = new System.IO.DirectoryInfo(strKeyPath1);
                     string appName = dirInfo.Name;
-                    if (appName.ToLower().Contains(manuFactory1.ToLower()))
+                    if (appName.ToLower().Contains(packageMasterName.ToLower()))
                     {
                         child = appName;
                         NortazoEventLog.LogInfo(string.Format("FindUWPInstallPathByRegistry UWP SoftWare install package name:{0}", appName));
                     }
                 }
-                if (string.IsNullOrEmpty(child) || !child.ToLower().Contains(manuFactory1.ToLower()))
+                if (string.IsNullOrEmpty(child) || !child.ToLower().Contains(packageMasterName.ToLower()))
                 {
                     child = string.Empty;
                     NortazoEventLog.LogInfo("FindUWPInstallPathByRegistry UWP SoftWare install package not finded.");
@@ -807,12 +807,12 @@ namespace SydaRex.Svc
         {
             try
             {
-                string manuFactory1 = "";
+                string packageMasterName = "";
                 if (!IsSDCA)
-                    manuFactory1 = UWPPackageMasterName;
+                    packageMasterName = UWPPackageMasterName;
                 else
-                    manuFactory1 = SDCAUWPPackageMasterName;
-                string entryPath = FindFiles(new DirectoryInfo(defaultWindowsAppPath), manuFactory1, string.Empty).Find(x => x.ToLower().Contains(manuFactory1.ToLower()));
+                    packageMasterName = SDCAUWPPackageMasterName;
+                string entryPath = FindFiles(new DirectoryInfo(defaultWindowsAppPath), packageMasterName, string.Empty).Find(x => x.ToLower().Contains(packageMasterName.ToLower()));
 
                 if (string.IsNullOrEmpty(entryPath))
                 {

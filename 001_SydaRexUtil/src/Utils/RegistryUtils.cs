@@ -484,31 +484,31 @@ namespace SydaRex.Util.Utils
         {
             try
             {
-                RegistryKey rkLocalMachine = Registry.LocalMachine;
+                RegistryKey rkHive = Registry.LocalMachine;
 
                 switch (registryHive)
                 {
                     case Microsoft.Win32.RegistryHive.ClassesRoot:
-                        rkLocalMachine = Registry.ClassesRoot;
+                        rkHive = Registry.ClassesRoot;
                         break;
                     case Microsoft.Win32.RegistryHive.CurrentUser:
-                        rkLocalMachine = Registry.CurrentUser;
+                        rkHive = Registry.CurrentUser;
                         break;
                     case Microsoft.Win32.RegistryHive.LocalMachine:
-                        rkLocalMachine = Registry.LocalMachine;
+                        rkHive = Registry.LocalMachine;
                         break;
                     case Microsoft.Win32.RegistryHive.Users:
-                        rkLocalMachine = Registry.Users;
+                        rkHive = Registry.Users;
                         break;
                     case Microsoft.Win32.RegistryHive.PerformanceData:
-                        rkLocalMachine = Registry.PerformanceData;
+                        rkHive = Registry.PerformanceData;
                         break;
                     case Microsoft.Win32.RegistryHive.CurrentConfig:
-                        rkLocalMachine = Registry.CurrentConfig;
+                        rkHive = Registry.CurrentConfig;
                         break;
                 }
 
-                RegistryKey rkSearch = rkLocalMachine.OpenSubKey(dirPath);
+                RegistryKey rkSearch = rkHive.OpenSubKey(dirPath);
                 return rkSearch.GetSubKeyNames().ToList();
             }
             catch (Exception)
@@ -562,7 +562,7 @@ namespace SydaRex.Util.Utils
         /// <returns></returns>
         public static List<string> RegeditFindFullPath(Microsoft.Win32.RegistryHive registryHive, string path, string value, bool bAll = false)
         {
-            RegistryKey rkLocalMachine = Registry.LocalMachine;
+            RegistryKey rkHive = Registry.LocalMachine;
             RegistryKey rkSearch = null;
 
             try
@@ -570,26 +570,26 @@ namespace SydaRex.Util.Utils
 				switch (registryHive)
 				{
 					case Microsoft.Win32.RegistryHive.ClassesRoot:
-						rkLocalMachine = Registry.ClassesRoot;
+						rkHive = Registry.ClassesRoot;
 						break;
 					case Microsoft.Win32.RegistryHive.CurrentUser:
-						rkLocalMachine = Registry.CurrentUser;
+						rkHive = Registry.CurrentUser;
 						break;
 					case Microsoft.Win32.RegistryHive.LocalMachine:
-						rkLocalMachine = Registry.LocalMachine;
+						rkHive = Registry.LocalMachine;
 						break;
 					case Microsoft.Win32.RegistryHive.Users:
-						rkLocalMachine = Registry.Users;
+						rkHive = Registry.Users;
 						break;
 					case Microsoft.Win32.RegistryHive.PerformanceData:
-						rkLocalMachine = Registry.PerformanceData;
+						rkHive = Registry.PerformanceData;
 						break;
 					case Microsoft.Win32.RegistryHive.CurrentConfig:
-						rkLocalMachine = Registry.CurrentConfig;
+						rkHive = Registry.CurrentConfig;
 						break;
 				}
 
-				rkSearch = rkLocalMachine.OpenSubKey(path);
+				rkSearch = rkHive.OpenSubKey(path);
                 List<string> parth    = new List<string>();
                 parth.Add(registryHive.ToString());
                 parth.Add(path);
@@ -607,9 +607,9 @@ namespace SydaRex.Util.Utils
             {
                 rkSearch?.Close();
                 // Closes the static root key objects taken from Registry.
-                rkLocalMachine.Close();
+                rkHive.Close();
                 rkSearch?.Dispose();
-                rkLocalMachine.Dispose();
+                rkHive.Dispose();
             }
         }
 

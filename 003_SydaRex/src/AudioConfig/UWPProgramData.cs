@@ -33,7 +33,7 @@ namespace SydaRex.AudioConfig
         /// Every read of this property makes sure the folder and an empty file exist, so callers
         /// always get a path that can be opened.
         /// </summary>
-        private static string m_ProgramDataPath
+        private static string ProgramDataPath
         {
             get
             {
@@ -61,7 +61,7 @@ namespace SydaRex.AudioConfig
         /// <returns></returns>
         public static string GetUwpProgramDataPath()
         {
-            return m_ProgramDataPath;
+            return ProgramDataPath;
         }
 
         /// <summary>
@@ -70,33 +70,33 @@ namespace SydaRex.AudioConfig
         /// </summary>
         public static T GetData<T>(string filePath)
         {
-            XmlSerializer m_Serializer = new XmlSerializer(typeof(T));
-            FileStream m_FileStream = null;
-            XmlReader m_XmlReader;
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            FileStream fileStream = null;
+            XmlReader xmlReader;
             try
             {
-                using (m_FileStream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Read))
+                using (fileStream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Read))
                 {
                     // DTD processing is prohibited so the file cannot pull in document type
                     // definitions or entity expansions.
-                    m_XmlReader = new XmlTextReader(m_FileStream) { DtdProcessing = DtdProcessing.Prohibit };
+                    xmlReader = new XmlTextReader(fileStream) { DtdProcessing = DtdProcessing.Prohibit };
                     // A newly created file is empty, and deserializing it would throw, so an empty
                     // file yields default(T) instead.
-                    if (m_FileStream.Length > 0)
+                    if (fileStream.Length > 0)
                     {
-                        T returnValue = (T)m_Serializer.Deserialize(m_XmlReader);
-                        m_FileStream.Close();
+                        T returnValue = (T)serializer.Deserialize(xmlReader);
+                        fileStream.Close();
                         return returnValue;
                     }
-                    m_FileStream.Close();
+                    fileStream.Close();
                 }
                 return default(T);
             }
             catch (Exception ex)
             {
-                if (m_FileStream != null)
+                if (fileStream != null)
                 {
-                    m_FileStream.Close();
+                    fileStream.Close();
                 }
                 LogError(ex.Message);
                 return default(T);
@@ -108,23 +108,23 @@ namespace SydaRex.AudioConfig
         /// </summary>
         public static void SetData<T>(T data, string filePath)
         {
-            XmlSerializer m_Serializer = new XmlSerializer(typeof(T));
-            FileStream m_FileStream = null;
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            FileStream fileStream = null;
             try
             {
                 // FileMode.Create truncates any existing content, so a failure partway through
                 // serializing can leave a partial file.
-                using (m_FileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
+                using (fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
                 {
-                    m_Serializer.Serialize(m_FileStream, data);
-                    m_FileStream.Close();
+                    serializer.Serialize(fileStream, data);
+                    fileStream.Close();
                 }
             }
             catch (Exception ex)
             {
-                if (m_FileStream != null)
+                if (fileStream != null)
                 {
-                    m_FileStream.Close();
+                    fileStream.Close();
                 }
                 LogError(ex.Message);
             }
